@@ -1,0 +1,11 @@
+using System;
+
+namespace torneTec.fibex.canMMDataGenerator.exceptions
+{
+    class CancelFrameExportException : Exception
+    {
+        public CancelFrameExportException()
+        {
+        }
+    }
+}
