@@ -23,7 +23,7 @@ namespace torneTec.fibex.canMMDataGenerator.mStructure
             {
                 return MFile.emptyNumeric;
             }
-            return value.ToString("F", MFile.cultureInfo);
+            return value.ToString("R", MFile.cultureInfo);
         }
         #region ICloneable Members
 
