@@ -272,10 +272,12 @@ namespace torneTec.fibex.canMMDataGenerator.tests
         public void StringsAreQuotedForMatlab()
         {
             this.message.Set("LongNameDe", "Fahrer's\nTür").Set("LongNameEn", "Driver");
+            Program.AddMessage(this.model, this.channel, Program.AddNode(this.model, this.channel, "Driver's"), this.receiver, "Seat", 0x11, 8);
 
             string text = Export(this.model);
 
-            AssertLines(text, "fibexData.can.Message.comment = sprintf('Fahrer''s\\nTür')");
+            AssertLines(text, "fibexData.can.Message(1).comment = sprintf('Fahrer''s\\nTür')",
+                "fibexData.can.Message(2).MsgSendNodes = {'Driver''s'}");
         }
     }
 }

@@ -27,7 +27,7 @@ namespace torneTec.fibex.canMMDataGenerator.mStructure
             sb.Append("{");
             foreach (string s in values)
             {
-                sb.Append("'").Append(s).Append("'");
+                sb.Append("'").Append(s.Replace("'", "''")).Append("'");
                 if (i < values.Count)
                 {
                     sb.Append(", ");
