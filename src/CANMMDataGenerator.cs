@@ -205,9 +205,9 @@ namespace torneTec.fibex.canMMDataGenerator
 
                 message_struct.AddElement(new IntAttribute("Size", (int)dmMessage.GetParameter("PayloadLength").Value));
 
-                foreach (IElement dmSignalInstances in dmMessage.GetChildren(EElementType.CAN_SIGNAL_INSTANCE))
-                    if (dmSignalInstances.GetParents(EElementType.MULTIPLEXER_GROUP).Count == 0) // ist nicht Teil von einem Multiplexer
-                        message_struct.AddListElement(CreateSignalStruct(GetCanMessageIdentifier(dmMessage), dmSignalInstances, null));
+                foreach (IElement dmSignalInstance in dmMessage.GetChildren(EElementType.CAN_SIGNAL_INSTANCE))
+                    if (dmSignalInstance.GetParents(EElementType.MULTIPLEXER_GROUP).Count == 0) // ist nicht Teil von einem Multiplexer
+                        message_struct.AddListElement(CreateSignalStruct(GetCanMessageIdentifier(dmMessage), dmSignalInstance, null));
 
                 IList<IElement> dmMultiplexers = dmMessage.GetChildren(EElementType.MULTIPLEXER);
                 if (dmMultiplexers.Count > 0)
@@ -498,8 +498,8 @@ namespace torneTec.fibex.canMMDataGenerator
             }
 
             CellArrayAttribute receiversAttribute = new CellArrayAttribute("Receiver");
-            foreach (IElement inputInit in dmSignalInstance.GetParents(EElementType.CAN_FRAME))
-                foreach (IElement ecu in inputInit.GetParents(EElementType.CAN_NODE))
+            foreach (IElement frame in dmSignalInstance.GetParents(EElementType.CAN_FRAME))
+                foreach (IElement ecu in frame.GetParents(EElementType.CAN_NODE))
                 {
                     receiversAttribute.AddValue(ecu.ShortName);
                 }
@@ -594,9 +594,9 @@ namespace torneTec.fibex.canMMDataGenerator
                             Object lowerLimitVal = physConvTableEntry.GetParameter("LowerLimit").Value;
                             if (upperLimitVal != null && lowerLimitVal != null)
                             {
-                                double downUpperLimit = (double)upperLimitVal;
-                                double downLowerLimit = (double)lowerLimitVal;
-                                if (downUpperLimit.Equals(downLowerLimit))
+                                double upperLimit = (double)upperLimitVal;
+                                double lowerLimit = (double)lowerLimitVal;
+                                if (upperLimit.Equals(lowerLimit))
                                 {
                                     Object upperLimitIntervalVal = 
                                         physConvTableEntry.GetParameter("UpperLimitIntervalType").Value;
@@ -607,7 +607,7 @@ namespace torneTec.fibex.canMMDataGenerator
                                         EIntervalType.CLOSED && lowerLimitIntervalVal != null 
                                         && (EIntervalType)lowerLimitIntervalVal == EIntervalType.CLOSED)
                                     {
-                                        Int64 valueEncodingKey = (Int64)downUpperLimit;
+                                        Int64 valueEncodingKey = (Int64)upperLimit;
 
                                         if (physConvTableEntry.GetParameter("CompuConst_VT").Value != null)
                                         {
