@@ -138,7 +138,7 @@ namespace torneTec.fibex.canMMDataGenerator
                 if (message_struct != null)
                 {
                     can_struct.AddListElement(message_struct);
-                    channelMetaInfo.MessageAdded((int)message_struct.GetChildCount("Signals"));
+                    channelMetaInfo.MessageAdded(message_struct.GetChildCount("Signals"));
                 }
             }
 
@@ -188,7 +188,7 @@ namespace torneTec.fibex.canMMDataGenerator
                 Structure message_struct = factory.CreateStructure(StructureTypes.Message);
 
                 message_struct.AddElement(CreateLongNameAttribute(dmMessage));
-                message_struct.AddElement(new IntAttribute("ID", (long)GetCanMessageIdentifier(dmMessage)));
+                message_struct.AddElement(new IntAttribute("ID", GetCanMessageIdentifier(dmMessage)));
                 message_struct.AddElement(new StringAttribute("Name", dmMessage.ShortName));
 
 
@@ -768,8 +768,7 @@ namespace torneTec.fibex.canMMDataGenerator
 
         private UInt32 GetCanMessageIdentifier(IElement dmMessage)
         {
-            UInt32 canMessageIdentifier = 0;
-            canMessageIdentifier = Convert.ToUInt32(dmMessage.GetParameter("CANIdentifier").Value);
+            UInt32 canMessageIdentifier = Convert.ToUInt32(dmMessage.GetParameter("CANIdentifier").Value);
 
             Object extendedAddressingVal = dmMessage.GetParameter("CANExtendedAddressing").Value;
             if (extendedAddressingVal != null)
