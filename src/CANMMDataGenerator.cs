@@ -759,9 +759,9 @@ namespace torneTec.fibex.canMMDataGenerator
         private IMStructElement GetEndianessAttribute(string endianess)
         {
             if (endianess.Equals("" + EndianTypes.BIG_ENDIAN))
-                return new IntAttribute("LayoutType", 0);
+                return new IntAttribute("LayoutType", (int)EndianTypes.BIG_ENDIAN);
             else if (endianess.Equals("" + EndianTypes.LITTLE_ENDIAN))
-                return new IntAttribute("LayoutType", 1);
+                return new IntAttribute("LayoutType", (int)EndianTypes.LITTLE_ENDIAN);
             else
                 throw new ArgumentException("Endianess '" + endianess + "' not known!");
         }
